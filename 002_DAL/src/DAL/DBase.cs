@@ -522,7 +522,12 @@ namespace Framework.DAL
             {
                 DbCommand cmd = DBObjectFactory.CreateDBCommand();
                 cmd.Connection = conn;
-                return false;
+                cmd.CommandText = "Select count(*) from " + TblName + " where " + ColName + " = @Val";
+                DbParameter param = DBObjectFactory.CreateDBParameter();
+                param.ParameterName = "@Val";
+                param.Value = Val;
+                cmd.Parameters.Add(param);
+                return Convert.ToInt32(cmd.ExecuteScalar()) > 0;
             }
             catch (Exception e)
             {

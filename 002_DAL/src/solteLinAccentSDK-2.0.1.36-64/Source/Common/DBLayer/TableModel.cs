@@ -6,6 +6,7 @@ using System.Data.SqlClient;
 using Framework.baInterfaces;
 using Framework.Lib;
 using System.Reflection;
+using MySqlConnector;
 
 namespace Framework.DAL
 {
@@ -670,6 +671,72 @@ namespace Framework.DAL
                     return System.Data.OleDb.OleDbType.Variant;
             }
         }
+
+        /// <summary>
+        /// Get the equivalent MySql-DbType for Borland-MilDbType
+        /// </summary>
+        /// <param name="typ"></param>
+        /// <returns></returns>
+        public static MySqlDbType MilDbType2MySqlDbType(MilDbType typ)
+        {
+            switch (typ)
+            {
+                case MilDbType.BigInt:
+                    return MySqlDbType.Int64;
+                case MilDbType.Binary:
+                    return MySqlDbType.Binary;
+                case MilDbType.Bit:
+                    return MySqlDbType.Bool;
+                case MilDbType.Char:
+                    return MySqlDbType.String;
+                case MilDbType.DateTime:
+                    return MySqlDbType.DateTime;
+                case MilDbType.Decimal:
+                    return MySqlDbType.Decimal;
+                case MilDbType.Float:
+                    return MySqlDbType.Double;
+                case MilDbType.Image:
+                    return MySqlDbType.LongBlob;
+                case MilDbType.Int:
+                    return MySqlDbType.Int32;
+                case MilDbType.Money:
+                    return MySqlDbType.Decimal;
+                case MilDbType.NChar:
+                    return MySqlDbType.String;
+                case MilDbType.NText:
+                    return MySqlDbType.LongText;
+                case MilDbType.NVarChar:
+                    return MySqlDbType.VarChar;
+                case MilDbType.Real:
+                    return MySqlDbType.Float;
+                case MilDbType.UniqueIdentifier:
+                    return MySqlDbType.Guid;
+                case MilDbType.SmallDateTime:
+                    return MySqlDbType.DateTime;
+                case MilDbType.SmallInt:
+                    return MySqlDbType.Int16;
+                case MilDbType.SmallMoney:
+                    return MySqlDbType.Decimal;
+                case MilDbType.Text:
+                    return MySqlDbType.Text;
+                case MilDbType.Timestamp:
+                    return MySqlDbType.Timestamp;
+                case MilDbType.TinyInt:
+                    return MySqlDbType.UByte;
+                case MilDbType.VarBinary:
+                    return MySqlDbType.VarBinary;
+                case MilDbType.VarChar:
+                    return MySqlDbType.VarChar;
+                case MilDbType.Variant:
+                    return MySqlDbType.VarChar;
+                case MilDbType.Xml:
+                    return MySqlDbType.LongText;
+                case MilDbType.Udt:
+                    return MySqlDbType.Blob;
+                default:
+                    return MySqlDbType.VarChar;
+            }
+        }
     }
 
     public class DBObjectFactory
@@ -688,7 +755,7 @@ namespace Framework.DAL
                         connection = new SqlConnection(DAL.Default.ConnectionString);
                         break;
                     case "MYSQL":
-                        connection = null;
+                        connection = new MySqlConnection(DAL.Default.ConnectionString);
                         break;
                     case "OLEDB":
                         if (DAL.Default.DBHostName == "MS Access") // Test the first db (catalist.mdb)
@@ -738,7 +805,7 @@ namespace Framework.DAL
                         dbDataAdapter = new SqlDataAdapter();
                         break;
                     case "MYSQL":
-                        dbDataAdapter = null;
+                        dbDataAdapter = new MySqlDataAdapter();
                         break;
                     case "OLEDB":
                         dbDataAdapter = new System.Data.OleDb.OleDbDataAdapter();
@@ -761,7 +828,7 @@ namespace Framework.DAL
                         command = new SqlCommand();
                         break;
                     case "MYSQL":
-                        command = null;
+                        command = new MySqlCommand();
                         break;
                     case "OLEDB":
                         command = new System.Data.OleDb.OleDbCommand();
@@ -784,7 +851,7 @@ namespace Framework.DAL
                         command = new SqlCommand(cmdText, (SqlConnection)connection);
                         break;
                     case "MYSQL":
-                        command = null;
+                        command = new MySqlCommand(cmdText, (MySqlConnection)connection);
                         break;
                     case "OLEDB":
                         command = new System.Data.OleDb.OleDbCommand(cmdText, (System.Data.OleDb.OleDbConnection)connection);
@@ -807,7 +874,7 @@ namespace Framework.DAL
                         parameter = new SqlParameter();
                         break;
                     case "MYSQL":
-                        parameter = null;
+                        parameter = new MySqlParameter();
                         break;
                     case "OLEDB":
                         parameter = new System.Data.OleDb.OleDbParameter();
@@ -833,7 +900,10 @@ namespace Framework.DAL
                             xmlSchemaCollectionDatabase, xmlSchemaCollectionOwningSchema, xmlSchemaCollectionName);
                         break;
                     case "MYSQL":
-                        parameter = null;
+                        parameter = new MySqlParameter(parameterName,
+                            DBTypeConvertor.MilDbType2MySqlDbType(dbType),
+                            size, direction, false, precision, scale, sourceColumn, sourceVersion, value);
+                        parameter.SourceColumnNullMapping = sourceColumnNullMapping;
                         break;
                     case "OLEDB":
                         parameter = new System.Data.OleDb.OleDbParameter(parameterName,

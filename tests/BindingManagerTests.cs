@@ -1,0 +1,88 @@
+using System.Data;
+using System.Web.UI;
+using Framework.baInterfaces;
+using Framework.UI.baWebControls;
+using Xunit;
+
+namespace Framework.Tests
+{
+    public class BindingManagerTests
+    {
+        private readonly CategoryTable table = new CategoryTable();
+        private readonly baBindingManager manager;
+
+        public BindingManagerTests()
+        {
+            manager = Pages.Manager(new Page(), table);
+        }
+
+        [Fact]
+        public void NavigatesTheRows()
+        {
+            Assert.Equal("All", manager["Name"]);
+            Assert.Equal(2, manager.Find(3));
+            Assert.Equal("Vegetables", manager["Name"]);
+            Assert.True(manager.Exist(4));
+            Assert.False(manager.Exist(99));
+            manager.MoveNext();
+            Assert.Equal("Apples", manager["Name"]);
+            manager.MoveNext();
+            Assert.Equal("Apples", manager["Name"]);
+            manager.MovePrevious();
+            Assert.Equal("Vegetables", manager["Name"]);
+            manager.MoveFirst();
+            Assert.Equal(1, manager["ID"]);
+            manager.MoveLast();
+            Assert.Equal(4, manager["ID"]);
+            Assert.Equal(4, manager.Count);
+        }
+
+        [Fact]
+        public void ConfirmedChangesReachTheTableAndRaiseTheirEvents()
+        {
+            string confirmed = "";
+            manager.AddConfirmed += (s, e) => confirmed += "add " + e.BindingManager["Name"] + ";";
+            manager.EditConfirmed += (s, e) => confirmed += "edit " + e.BindingManager["Name"] + ";";
+            manager.DeleteConfirmed += (s, e) => confirmed += "delete " + e.BindingManager["ID"] + ";";
+
+            manager.TransactionState = TransactionStateKind.Adding;
+            Assert.Null(manager["Name"]);
+            manager["ParentID"] = 1;
+            manager["Name"] = "Grain";
+            manager.TransactionState = TransactionStateKind.DoneUpdate;
+            Assert.Equal(5, table.Rows.Count);
+            Assert.Equal("Grain", manager["Name"]);
+            Assert.Equal(10, manager["ID"]);
+
+            manager.Find(2);
+            manager.TransactionState = TransactionStateKind.Editing;
+            manager["Name"] = "Fruits";
+            manager.TransactionState = TransactionStateKind.DoneUpdate;
+            Assert.Equal("Fruits", table.Rows.Find(2)["Name"]);
+
+            manager.Find(4);
+            manager.TransactionState = TransactionStateKind.Deleting;
+            manager.TransactionState = TransactionStateKind.DoneUpdate;
+            Assert.Null(table.Rows.Find(4));
+            Assert.Equal("add Grain;edit Fruits;delete 4;", confirmed);
+        }
+
+        [Fact]
+        public void UndoGoesBackToTheSavedRow()
+        {
+            manager.Find(3);
+            manager.TransactionState = TransactionStateKind.Editing;
+            manager["Name"] = "Greens";
+            Assert.Equal("Vegetables", manager.Original["Name"]);
+            manager.TransactionState = TransactionStateKind.Undo;
+            Assert.Equal("Vegetables", manager["Name"]);
+            Assert.Equal("Vegetables", table.Rows.Find(3)["Name"]);
+
+            manager.TransactionState = TransactionStateKind.Adding;
+            manager["Name"] = "Grain";
+            manager.TransactionState = TransactionStateKind.Undo;
+            Assert.Equal(3, manager["ID"]);
+            Assert.Equal(4, table.Rows.Count);
+        }
+    }
+}

@@ -1,0 +1,180 @@
+using System.Collections.Specialized;
+using System.Data;
+using System.Web.UI.WebControls;
+using System.Web.UI;
+using Framework.baInterfaces;
+using Framework.UI.baWebControls;
+using Xunit;
+
+namespace Framework.Tests
+{
+    public class ControlsTests
+    {
+        private readonly Page page = new Page();
+        private readonly baBindingManager manager;
+
+        public ControlsTests()
+        {
+            manager = Pages.Manager(page, new CategoryTable());
+        }
+
+        private static bool Post(IPostBackDataHandler control, string uniqueID, string value)
+        {
+            NameValueCollection form = new NameValueCollection();
+            form.Add(uniqueID, value);
+            if (!control.LoadPostData(uniqueID, form))
+                return false;
+            control.RaisePostDataChangedEvent();
+            return true;
+        }
+
+        [Fact]
+        public void TextBoxShowsTheFieldAndWritesItBack()
+        {
+            baTextBox box = new baTextBox();
+            box.ID = "Name";
+            page.Controls.Add(box);
+            box.TextField = "Name";
+            box.BindingManager = manager;
+            box.Behaviour = ComponentUsage.DataEntry;
+
+            manager.TransactionState = TransactionStateKind.Browsing;
+            Assert.Equal("All", box.Text);
+            Assert.False(box.Enabled);
+
+            manager.Find(2);
+            manager.TransactionState = TransactionStateKind.Editing;
+            Assert.Equal("Fruit", box.Text);
+            Assert.True(box.Enabled);
+            Assert.True(Post(box, box.UniqueID, "Fruits"));
+            Assert.Equal("Fruits", manager["Name"]);
+        }
+
+        [Fact]
+        public void ComboBoxSelectionMovesTheManager()
+        {
+            baComboBox combo = new baComboBox();
+            combo.ID = "Combo";
+            page.Controls.Add(combo);
+            combo.TextField = "Name";
+            combo.ValueField = "ID";
+            combo.BindingManager = manager;
+            combo.Behaviour = ComponentUsage.Navigation;
+            combo.DataBind();
+            Assert.Equal(4, combo.Items.Count);
+
+            Assert.True(Post(combo, combo.UniqueID, "3"));
+            Assert.Equal("Vegetables", manager["Name"]);
+
+            manager.TransactionState = TransactionStateKind.Editing;
+            Assert.False(combo.Enabled);
+        }
+
+        [Fact]
+        public void GridSelectionMovesTheManager()
+        {
+            baGrid grid = new baGrid();
+            grid.ID = "Grid";
+            page.Controls.Add(grid);
+            grid.ValueField = "ID";
+            grid.BindingManager = manager;
+            grid.DataBind();
+            Assert.Equal(4, grid.Rows.Count);
+
+            ((IPostBackEventHandler)grid).RaisePostBackEvent("Select$3");
+            Assert.Equal("Apples", manager["Name"]);
+
+            manager.Find(2);
+            manager.TransactionState = TransactionStateKind.Browsing;
+            grid.DataBind();
+            Assert.Equal(1, grid.SelectedIndex);
+        }
+
+        [Fact]
+        public void TreeViewShowsTheSelfReferencingTableAndSelectsRows()
+        {
+            baTreeView tree = new baTreeView();
+            tree.ID = "Tree";
+            page.Controls.Add(tree);
+            tree.ValueField = "ID";
+            tree.ValueParentField = "ParentID";
+            tree.TextField = "Name";
+            tree.BindingManager = manager;
+            manager.Bind();
+            tree.DataBind();
+
+            Assert.Equal(4, tree.Count);
+            TreeNode root = tree.Nodes[0];
+            Assert.Equal("All", root.Text);
+            Assert.Equal("Apples", root.ChildNodes[0].ChildNodes[0].Text);
+
+            // the runtime's postback argument for a click on the node at position 0_1
+            ((IPostBackEventHandler)tree).RaisePostBackEvent("sel|0_1");
+            Assert.Equal("Vegetables", manager["Name"]);
+        }
+
+        private static void Click(AddEditDelete bar, string button)
+        {
+            ((IPostBackEventHandler)bar.FindControl(button)).RaisePostBackEvent("");
+        }
+
+        private static string Buttons(AddEditDelete bar)
+        {
+            string shown = "";
+            foreach (string id in new[] { "AddButton", "EditButton", "DeleteButton", "ConfirmButton" })
+            {
+                IButton button = (IButton)bar.FindControl(id);
+                shown += button.Enabled ? button.Text + " " : "";
+            }
+            return shown.Trim();
+        }
+
+        [Fact]
+        public void AddEditDeleteButtonsDriveTheManager()
+        {
+            DataTable table = (DataTable)manager.DataSource;
+            manager.DefaultTransactionState = TransactionStateKind.Browsing;
+            AddEditDelete bar = new AddEditDelete();
+            bar.ID = "Bar";
+            page.Controls.Add(bar);
+            bar.BindingManager = manager;
+            manager.Bind();
+            Assert.Equal("Add Edit Delete", Buttons(bar));
+
+            Click(bar, "AddButton");
+            Assert.Equal(TransactionStateKind.Adding, manager.TransactionState);
+            Assert.Equal("Cancel Confirm", Buttons(bar));
+            manager["ParentID"] = 1;
+            manager["Name"] = "Grain";
+            Click(bar, "ConfirmButton");
+            Assert.Equal(TransactionStateKind.Browsing, manager.TransactionState);
+            Assert.Equal("Add Edit Delete", Buttons(bar));
+            Assert.Equal("Grain", table.Rows.Find(10)["Name"]);
+
+            Click(bar, "EditButton");
+            Assert.Equal("Cancel Confirm", Buttons(bar));
+            manager["Name"] = "Corn";
+            Click(bar, "EditButton");
+            Assert.Equal(TransactionStateKind.Browsing, manager.TransactionState);
+            Assert.Equal("Grain", manager["Name"]);
+
+            Click(bar, "DeleteButton");
+            Assert.Equal(TransactionStateKind.Deleting, manager.TransactionState);
+            Click(bar, "ConfirmButton");
+            Assert.Null(table.Rows.Find(10));
+            Assert.Equal(4, table.Rows.Count);
+        }
+
+        [Fact]
+        public void ButtonIsGreyWhenDisabled()
+        {
+            baButton button = new baButton();
+            button.Enabled = false;
+            Assert.False(button.Enabled);
+            Assert.Equal("Gray", button.Style["color"]);
+            button.Enabled = true;
+            Assert.True(button.Enabled);
+            Assert.Null(button.Style["color"]);
+        }
+    }
+}
