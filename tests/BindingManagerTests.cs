@@ -84,5 +84,51 @@ namespace Framework.Tests
             Assert.Equal(3, manager["ID"]);
             Assert.Equal(4, table.Rows.Count);
         }
+
+        /// <summary>
+        /// The page's part in a postback: track, save and load the ViewState
+        /// </summary>
+        private class PostedManager : baBindingManager
+        {
+            public string Save()
+            {
+                return new ObjectStateFormatter().Serialize(SaveViewState());
+            }
+
+            public void Restore(string state)
+            {
+                TrackViewState();
+                LoadViewState(new ObjectStateFormatter().Deserialize(state));
+            }
+
+            public void Track()
+            {
+                TrackViewState();
+            }
+        }
+
+        [Fact]
+        public void CurrentRowAndStateSurviveAPostBack()
+        {
+            PostedManager before = new PostedManager();
+            new Page().Controls.Add(before);
+            before.Track();
+            before.DataSource = new CategoryTable();
+            before.DefaultTransactionState = TransactionStateKind.Browsing;
+            before.Find(3);
+            before.TransactionState = TransactionStateKind.Editing;
+            before["Name"] = "Greens";
+
+            PostedManager after = new PostedManager();
+            new Page().Controls.Add(after);
+            after.DataSource = new CategoryTable();
+            after.Restore(before.Save());
+            Assert.Equal(TransactionStateKind.Editing, after.TransactionState);
+            Assert.Equal("Greens", after["Name"]);
+            after.Bind();
+            Assert.Equal(TransactionStateKind.Editing, after.TransactionState);
+            after.TransactionState = TransactionStateKind.Undo;
+            Assert.Equal("Vegetables", after["Name"]);
+        }
     }
 }

@@ -101,7 +101,10 @@ namespace Framework.Tests
             tree.TextField = "Name";
             tree.BindingManager = manager;
             manager.Bind();
+            int moves = 0;
+            manager.PositionChanged += (sender, e) => moves++;
             tree.DataBind();
+            Assert.Equal(0, moves);
 
             Assert.Equal(4, tree.Count);
             TreeNode root = tree.Nodes[0];

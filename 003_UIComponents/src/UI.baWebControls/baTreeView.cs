@@ -363,7 +363,8 @@ namespace Framework.UI.baWebControls
     /// </summary>
     protected override void OnSelectedNodeChanged(EventArgs e)
     {
-      if (this.SelectedNode != null){
+      //Mono lanza este evento también cuando TransactionState selecciona el nodo de la fila actual
+      if ((this.SelectedNode != null) && (this.SelectedNode.DataPath != Convert.ToString(this.BindingManager[this.ValueField]))){
         //este find es a nivel de binding, no recibe la metainformación de relación => busca PK de el DataRow asociado(Item)
         this.BindingManager.Find(SelectedNode.DataPath);
       }

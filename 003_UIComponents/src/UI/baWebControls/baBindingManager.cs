@@ -522,6 +522,14 @@ namespace Framework.UI.baWebControls
                 DataSource = CreateTableFromTypeName();
         }
 
+        // current row, keys and transaction state live in the ViewState: track it also where
+        // ObjectDataSource.TrackViewState only tracks its view (Mono)
+        protected override void TrackViewState()
+        {
+            base.TrackViewState();
+            ((IStateManager)ViewState).TrackViewState();
+        }
+
         void baBindingManager_Selecting(object sender, ObjectDataSourceSelectingEventArgs e)
         {
             e.Cancel = true;
