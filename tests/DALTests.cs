@@ -86,6 +86,17 @@ namespace Framework.Tests
 
             db.BeginTransaction();
             db.ExecuteQuery("INSERT INTO Item (Name, Price) VALUES ('Tape', 0.90)");
+            // every read inside the transaction sees its uncommitted row
+            Assert.Equal(5L, Convert.ToInt64(db.ExecuteScalar("SELECT count(*) FROM Item")));
+            Assert.True(db.IsValueExistsInTable("Item", "Name", "Tape"));
+            Assert.Equal(5, db.openQuery("SELECT * FROM Item").Rows.Count);
+            Assert.Equal(5, db.openTable("Item").Rows.Count);
+            Assert.Equal(5, db.FillDataSet(ItemTable()));
+            Assert.Equal(1, db.FillDataSet(ItemTable(), "Name = 'Tape'"));
+            Assert.Equal(5, db.FillDataSet(new DataSet(), "Item"));
+            Assert.Equal(1, db.FillDataSet(new DataSet(), "Item", "Name = 'Tape'"));
+            using (DbDataReader reader = db.openDataReader("SELECT Name FROM Item WHERE Name = 'Tape'"))
+                Assert.True(reader.Read());
             db.RollbackTransaction();
             Assert.Equal(TransactionEventArgs.TransactionTypeName.RolledBack, reported.TransactionType);
             Assert.False(db.IsValueExistsInTable("Item", "Name", "Tape"));
@@ -101,10 +112,13 @@ namespace Framework.Tests
             model.Insert(token);
             int id = model.Select(token);
             Assert.Equal(4, id);
+            // a later search on other fields
+            token["Name"].FieldValue = null;
+            Assert.Equal(4, model.Select(token));
 
             token["ID"].FieldValue = id;
             token["Name"].FieldValue = "Long ruler";
-            model.Update(token);
+            Assert.Equal(1, model.Update(token));
             Assert.Equal("Long ruler", db.ExecuteScalar("SELECT Name FROM Item WHERE ID = 4"));
 
             Assert.Equal(1, model.Delete(token));

@@ -150,6 +150,7 @@ namespace Framework.DAL
                 else
                     q = "Select * from " + dataTable.TableName;
                 dapter.SelectCommand = DBObjectFactory.CreateDBCommand(q, this.conn);
+                dapter.SelectCommand.Transaction = (DbTransaction)iDbTransaction;
                 dapter.TableMappings.Add("Table", dataTable.TableName);
                 ret = dapter.Fill(dataTable);
             }
@@ -168,6 +169,7 @@ namespace Framework.DAL
                 DbDataAdapter dapter = DBObjectFactory.CreateDBDataAdapter();
                 string q = "Select * from " + dataTable.TableName;
                 dapter.SelectCommand = DBObjectFactory.CreateDBCommand(q, this.conn);
+                dapter.SelectCommand.Transaction = (DbTransaction)iDbTransaction;
                 ret = dapter.Fill(dataTable);
             }
             catch (Exception e)
@@ -185,6 +187,7 @@ namespace Framework.DAL
                 DbDataAdapter dapter = DBObjectFactory.CreateDBDataAdapter();
                 string q = "Select * from " + tableName;
                 dapter.SelectCommand = DBObjectFactory.CreateDBCommand(q, this.conn);
+                dapter.SelectCommand.Transaction = (DbTransaction)iDbTransaction;
                 ret = dapter.Fill(ds, tableName);
             }
             catch (Exception e)
@@ -206,6 +209,7 @@ namespace Framework.DAL
                 else
                     q = "Select * from " + tableName;
                 dapter.SelectCommand = DBObjectFactory.CreateDBCommand(q, conn);
+                dapter.SelectCommand.Transaction = (DbTransaction)iDbTransaction;
                 dapter.TableMappings.Add("Table", tableName);
                 ret = dapter.Fill(ds);
             }
@@ -222,6 +226,7 @@ namespace Framework.DAL
             DataTable ret = null;
             string q = "Select * from " + tableName;
             dapter.SelectCommand = DBObjectFactory.CreateDBCommand(q, conn);
+            dapter.SelectCommand.Transaction = (DbTransaction)iDbTransaction;
             DataSet cds = new DataSet("mydata");
             try
             {
@@ -338,6 +343,7 @@ namespace Framework.DAL
             try
             {
                 dapter.SelectCommand = DBObjectFactory.CreateDBCommand(query, conn);
+                dapter.SelectCommand.Transaction = (DbTransaction)iDbTransaction;
                 int i = dapter.Fill(cds);
                 ret = cds.Tables[0];
                 return ret;
@@ -384,6 +390,7 @@ namespace Framework.DAL
             try
             {
                 DbCommand command = DBObjectFactory.CreateDBCommand(query, conn);
+                command.Transaction = (DbTransaction)iDbTransaction;
                 return command.ExecuteScalar();
             }
             catch (Exception e)
@@ -403,6 +410,7 @@ namespace Framework.DAL
             try
             {
                 DbCommand command = DBObjectFactory.CreateDBCommand(query, conn);
+                command.Transaction = (DbTransaction)iDbTransaction;
                 return command.ExecuteReader();
             }
             catch (Exception e)
@@ -522,6 +530,7 @@ namespace Framework.DAL
             {
                 DbCommand cmd = DBObjectFactory.CreateDBCommand();
                 cmd.Connection = conn;
+                cmd.Transaction = (DbTransaction)iDbTransaction;
                 cmd.CommandText = "Select count(*) from " + TblName + " where " + ColName + " = @Val";
                 DbParameter param = DBObjectFactory.CreateDBParameter();
                 param.ParameterName = "@Val";

@@ -286,7 +286,7 @@ namespace Framework.DAL
 
             try
             {
-                object o = UpdateAdapter.UpdateCommand.ExecuteScalar();
+                object o = UpdateAdapter.UpdateCommand.ExecuteNonQuery();
                 if (o == null) { return -1; }
 
                 return Convert.ToInt32(o);
@@ -466,6 +466,8 @@ namespace Framework.DAL
         /// <param name="theFields"></param>
         public int Select(baToken theFields)
         {
+            //Filter on the fields filled now
+            InitSelectAdapter();
             //Set Select parameter values
             foreach (KeyValuePair<string, baToken.baField> pair in theFields.Fields)
             {
