@@ -19,6 +19,7 @@ namespace Framework.Tests
         [Fact]
         public void NavigatesTheRows()
         {
+            Assert.True(manager.Enabled);
             Assert.Equal("All", manager["Name"]);
             Assert.Equal(2, manager.Find(3));
             Assert.Equal("Vegetables", manager["Name"]);

@@ -1,8 +1,10 @@
 using System.Collections.Specialized;
 using System.Data;
+using System.Drawing;
 using System.Web.UI.WebControls;
 using System.Web.UI;
 using Framework.baInterfaces;
+using Framework.UI.baController;
 using Framework.UI.baWebControls;
 using Xunit;
 
@@ -48,6 +50,10 @@ namespace Framework.Tests
             Assert.True(box.Enabled);
             Assert.True(Post(box, box.UniqueID, "Fruits"));
             Assert.Equal("Fruits", manager["Name"]);
+
+            // a control without behaviour does not follow the state
+            TransactionStateCtrl.GetTransactionStateCtrl(box, ComponentUsage.None).SetTransactionStateState(TransactionStateKind.Deleting);
+            Assert.True(box.Enabled);
         }
 
         [Fact]
@@ -114,6 +120,15 @@ namespace Framework.Tests
             // the runtime's postback argument for a click on the node at position 0_1
             ((IPostBackEventHandler)tree).RaisePostBackEvent("sel|0_1");
             Assert.Equal("Vegetables", manager["Name"]);
+
+            // the selection follows each current row in turn
+            tree.Behaviour = ComponentUsage.Navigation;
+            manager.Find(4);
+            manager.TransactionState = TransactionStateKind.Browsing;
+            Assert.Equal("Apples", tree.SelectedNode.Text);
+            manager.Find(2);
+            manager.TransactionState = TransactionStateKind.Browsing;
+            Assert.Equal("Fruit", tree.SelectedNode.Text);
         }
 
         private static void Click(AddEditDelete bar, string button)
@@ -166,6 +181,17 @@ namespace Framework.Tests
             Click(bar, "ConfirmButton");
             Assert.Null(table.Rows.Find(10));
             Assert.Equal(4, table.Rows.Count);
+        }
+
+        [Fact]
+        public void LocationIsSetInPixels()
+        {
+            foreach (WebControl control in new WebControl[] { new baTextBox(), new baComboBox(), new baGrid(), new baTreeView(), new baButton(), new AddEditDelete() })
+            {
+                control.GetType().GetProperty("Location").SetValue(control, new Point(10, 20));
+                Assert.Equal("10px", control.Style["left"]);
+                Assert.Equal(new Point(10, 20), control.GetType().GetProperty("Location").GetValue(control));
+            }
         }
 
         [Fact]

@@ -33,7 +33,7 @@ namespace Framework.UI.baController
                 bool editing = transactionState == TransactionStateKind.Adding || transactionState == TransactionStateKind.Editing;
                 if (usage == ComponentUsage.DataEntry)
                     control.Enabled = editing;
-                else
+                else if (usage == ComponentUsage.Navigation)
                     control.Enabled = !editing && transactionState != TransactionStateKind.Deleting;
             }
             catch (Exception e)

@@ -238,8 +238,8 @@ namespace Framework.UI.baWebControls
       {
        try
        {
-          Style["LEFT"] = value.X.ToString();
-          Style["TOP"] = value.Y.ToString();
+          Style["LEFT"] = value.X.ToString() + "px";
+          Style["TOP"] = value.Y.ToString() + "px";
        }
        catch(Exception err) {
          throw new baException(err, MethodBase.GetCurrentMethod());

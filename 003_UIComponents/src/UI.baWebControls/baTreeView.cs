@@ -312,8 +312,8 @@ namespace Framework.UI.baWebControls
       }
       set {
         try {
-          this.Style["LEFT"] = value.X.ToString();
-          this.Style["TOP"] = value.Y.ToString();
+          this.Style["LEFT"] = value.X.ToString() + "px";
+          this.Style["TOP"] = value.Y.ToString() + "px";
         }
         catch(Exception err) {
           throw new baException(err, MethodBase.GetCurrentMethod());
@@ -381,6 +381,7 @@ namespace Framework.UI.baWebControls
     public TreeNode FindNodeByID(TreeNodeCollection InNodes, string valueFieldID)
     {
       TreeNode myNode;
+      FoundedNode = null; //cada búsqueda empieza de nuevo; la recursión sólo entra sin nodo encontrado
       foreach (TreeNode node in InNodes)
       {
         if (FoundedNode == null)

@@ -1142,6 +1142,8 @@ namespace Framework.UI.baWebControls
             }
             get
             {
+                if (ViewState["bEnabled"] == null)
+                    return true;
                 return bool.Parse(ViewState["bEnabled"].ToString());
             }
         }

@@ -189,8 +189,8 @@ namespace Framework.UI.baWebControls
             {
                 try
                 {
-                    this.Style["LEFT"] = value.X.ToString();
-                    this.Style["TOP"] = value.Y.ToString();
+                    this.Style["LEFT"] = value.X.ToString() + "px";
+                    this.Style["TOP"] = value.Y.ToString() + "px";
                 }
                 catch (Exception e)
                 {
