@@ -59,6 +59,7 @@ namespace Example
         protected AddEditDelete ProductButtons;
 
         private DBase db = new DBase();
+        private static readonly object InsertLock = new object();
 
         protected void Page_Init(object sender, EventArgs e)
         {
@@ -104,9 +105,12 @@ namespace Example
         {
             baToken token = ProductToken(e.BindingManager);
             token["CategoryID"].FieldValue = Categories["ID"];
-            new TableModel(db, token).Insert(token);
-            // the new row takes the ID that the database gave it
-            e.BindingManager["ID"] = db.ExecuteScalar("SELECT MAX(ID) FROM Product");
+            // the new row takes the ID that the database gave it: no other request inserts in between
+            lock (InsertLock)
+            {
+                new TableModel(db, token).Insert(token);
+                e.BindingManager["ID"] = db.ExecuteScalar("SELECT MAX(ID) FROM Product");
+            }
             e.BindingManager["CategoryID"] = Categories["ID"];
         }
 
