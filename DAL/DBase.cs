@@ -230,7 +230,7 @@ namespace Framework.DAL
             DataSet cds = new DataSet("mydata");
             try
             {
-                int i = dapter.Fill(cds);
+                dapter.Fill(cds);
                 ret = cds.Tables[0];
             }
             catch (Exception e)
@@ -339,14 +339,12 @@ namespace Framework.DAL
         {
             DbDataAdapter dapter = DBObjectFactory.CreateDBDataAdapter();
             DataSet cds = new DataSet();
-            DataTable ret = null;
             try
             {
                 dapter.SelectCommand = DBObjectFactory.CreateDBCommand(query, conn);
                 dapter.SelectCommand.Transaction = (DbTransaction)iDbTransaction;
-                int i = dapter.Fill(cds);
-                ret = cds.Tables[0];
-                return ret;
+                dapter.Fill(cds);
+                return cds.Tables[0];
             }
             catch (Exception e)
             {

@@ -103,7 +103,7 @@ namespace Framework.DAL
                                 ParameterDirection.Input,
                                 pair.Value.Precision,
                                 0,
-                                pair.Key.ToString(),
+                                pair.Key,
                                 DataRowVersion.Current, false, null, "", "", ""));
                         }
                     }
@@ -219,7 +219,7 @@ namespace Framework.DAL
                                 ParameterDirection.Input,
                                 pair.Value.Precision,
                                 0,
-                                pair.Key.ToString(),
+                                pair.Key,
                                 DataRowVersion.Current, false, null, "", "", ""));
                         }
                     }
@@ -286,10 +286,7 @@ namespace Framework.DAL
 
             try
             {
-                object o = UpdateAdapter.UpdateCommand.ExecuteNonQuery();
-                if (o == null) { return -1; }
-
-                return Convert.ToInt32(o);
+                return UpdateAdapter.UpdateCommand.ExecuteNonQuery();
             }
             catch (Exception ex)
             { throw new baDALException(ex, MethodBase.GetCurrentMethod()); }
@@ -374,9 +371,7 @@ namespace Framework.DAL
             { DeleteAdapter.DeleteCommand.Connection.Open(); }
             try
             {
-                int retval = DeleteAdapter.DeleteCommand.ExecuteNonQuery();
-
-                return retval;
+                return DeleteAdapter.DeleteCommand.ExecuteNonQuery();
             }
             finally
             { if (cs == ConnectionState.Closed) { DeleteAdapter.DeleteCommand.Connection.Close(); } }
@@ -429,7 +424,7 @@ namespace Framework.DAL
                                 ParameterDirection.Input,
                                 pair.Value.Precision,
                                 0,
-                                pair.Key.ToString(),
+                                pair.Key,
                                 DataRowVersion.Current, false, null, "", "", ""));
                         }
                     }

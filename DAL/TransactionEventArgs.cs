@@ -34,7 +34,7 @@ namespace Framework.DAL
         public TransactionEventArgs(TransactionTypeName status, IDbTransaction theDbTransaction)
         {
             iDbTransaction = theDbTransaction;
-            this.TransactionType = (TransactionTypeName)status;
+            this.TransactionType = status;
         }
 
         public TransactionEventArgs(TransactionTypeName status, Object applicationID, string tableHoldingApplicationID, IDbTransaction theDbTransaction)
@@ -42,7 +42,7 @@ namespace Framework.DAL
             this.TableHoldingApplicationID = tableHoldingApplicationID;
             this.ApplicationID = applicationID;
             iDbTransaction = theDbTransaction;
-            this.TransactionType = (TransactionTypeName)status;
+            this.TransactionType = status;
         }
 
         public TransactionEventArgs(TransactionTypeName status, Object applicationID, string tableHoldingApplicationID, string propagateTo, string CalledFrom, string propagateMethodName, Object[] propagateMethodParams, IDbTransaction theDbTransaction)
@@ -52,7 +52,7 @@ namespace Framework.DAL
             this.TableHoldingApplicationID = tableHoldingApplicationID;
             this.ApplicationID = applicationID;
             iDbTransaction = theDbTransaction;
-            this.TransactionType = (TransactionTypeName)status;
+            this.TransactionType = status;
             this.PropagateTo = propagateTo;
             this.CalledFrom = CalledFrom;
         }

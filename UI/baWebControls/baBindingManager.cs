@@ -460,10 +460,8 @@ namespace Framework.UI.baWebControls
 
         private Type GetType(string typeName)
         {
-            Type oType = null;
-
             // Try to get the type from the current executing assembly
-            oType = Type.GetType(typeName);
+            Type oType = Type.GetType(typeName);
 
             if (oType != null)
                 return oType;
@@ -506,9 +504,7 @@ namespace Framework.UI.baWebControls
                 return null;
 
             MethodInfo oMethodInfo = oType.GetMethod(SelectMethod);
-            DataTable oDataTable = (DataTable)Activator.CreateInstance(oMethodInfo.ReturnType);
-
-            return oDataTable;
+            return (DataTable)Activator.CreateInstance(oMethodInfo.ReturnType);
         }
 
         protected override void OnInit(EventArgs e)
@@ -597,8 +593,7 @@ namespace Framework.UI.baWebControls
                     if (TableName == null)
                         TableName = ((DataTable)tbl).TableName;
 
-                    SerializeableDataRow aSerializeableDataRow = new SerializeableDataRow(row);
-                    return aSerializeableDataRow;
+                    return new SerializeableDataRow(row);
                 }
                 return null;
             }
@@ -902,10 +897,7 @@ namespace Framework.UI.baWebControls
                 {
                     if (ViewState["PrimaryKeysValue" + Guid] == null)
                         return null;
-                    string sT = ViewState["PrimaryKeysValue" + Guid].ToString();
-                    object[] ooT = null;
-                    ooT = StringLib<object>.Str2Array(ooT, sT);
-                    return ooT;
+                    return StringLib<object>.Str2Array(null, ViewState["PrimaryKeysValue" + Guid].ToString());
                 }
                 catch (Exception ex)
                 {
@@ -1329,8 +1321,7 @@ namespace Framework.UI.baWebControls
                 {
                     try
                     {
-                        object[] OO;
-                        OO = new object[primaryKeys.Length];
+                        object[] OO = new object[primaryKeys.Length];
                         for (int i = 0; i < primaryKeys.Length; i++)
                         {
                             OO[i] = RowValueCollection[primaryKeys[i].ToString()];

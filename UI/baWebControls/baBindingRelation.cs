@@ -99,8 +99,8 @@ namespace Framework.UI.baWebControls
         oGenericRelation.BindMasterBindingManager();
       }
 
-      ((IBindable)this.MasterBindingManager).Bind();
-      ((IBindable)this.DetailBindingManager).Bind();
+      this.MasterBindingManager.Bind();
+      this.DetailBindingManager.Bind();
 
 		  this.OnBinded(this, new EventArgs());
 	  }

@@ -307,7 +307,7 @@ namespace Framework.UI.baWebControls
         public string ValueField
         {
             get { return this.DataKeyNames[0]; }
-            set { string[] KeyField = { value }; this.DataKeyNames = KeyField; }
+            set { this.DataKeyNames = new string[] { value }; }
         }
 
         private string text;

@@ -100,8 +100,8 @@ namespace Framework.UI.baWebControls
             {
                 try
                 {
-                    this.Width = (Unit)value.Width;
-                    this.Height = (Unit)value.Height;
+                    this.Width = value.Width;
+                    this.Height = value.Height;
                 }
                 catch (Exception e)
                 {

@@ -171,8 +171,7 @@ namespace Framework.UI.baWebControls
     {
       get
       {
-        System.Data.DataRow[] drCh = null;
-        drCh = dr.Table.Select(valueParentField + "=" + dr[valueField]);
+        System.Data.DataRow[] drCh = dr.Table.Select(valueParentField + "=" + dr[valueField]);
         if (drCh == null)
           return false;
         else
@@ -380,21 +379,19 @@ namespace Framework.UI.baWebControls
     /// <param name="valueFieldID">Primary key que se busca</param>
     public TreeNode FindNodeByID(TreeNodeCollection InNodes, string valueFieldID)
     {
-      TreeNode myNode;
       FoundedNode = null; //cada búsqueda empieza de nuevo; la recursión sólo entra sin nodo encontrado
       foreach (TreeNode node in InNodes)
       {
         if (FoundedNode == null)
         {
-          myNode = node;
-          if (myNode.DataPath == valueFieldID) //remember we set "ID" in HierarchyData returned
+          if (node.DataPath == valueFieldID) //remember we set "ID" in HierarchyData returned
           {
-            FoundedNode= myNode;
+            FoundedNode= node;
             break;
           }
-          else if (myNode.ChildNodes.Count > 0)
+          else if (node.ChildNodes.Count > 0)
           {
-            FindNodeByID(myNode.ChildNodes, valueFieldID);
+            FindNodeByID(node.ChildNodes, valueFieldID);
           }
         }
         else
@@ -489,7 +486,7 @@ namespace Framework.UI.baWebControls
           oBindingManager = value;
           if (value != null)
           {
-            ((IBindable)oBindingManager).Binded += new EventHandler(baTreeView_Binded);
+            oBindingManager.Binded += new EventHandler(baTreeView_Binded);
             oBindingManager.TransactionStateChanged += new TransactionStateChangeEventHandler(oBindingManager_TransactionStateChanged);
           }
           else
@@ -554,8 +551,7 @@ namespace Framework.UI.baWebControls
 		{
 			get
 			{
-				string v;
-				v = Style["cursor"];
+				string v = Style["cursor"];
 				//Este cambio se ha realizado poque al poner el estilo del control en visual studio se pierde.
 				if (v != null)
 					switch (v)
