@@ -239,7 +239,7 @@ namespace Framework.UI.baWebControls
   {
     #region Atributos y Propiedades
     #region  Atributos y propiedades
-    private RecursiveTableDataSource oThreeViewData  = null;
+    private RecursiveTableDataSource oTreeViewData  = null;
     private string textField;
     private string valueField;
     private string valueParentField;
@@ -334,9 +334,9 @@ namespace Framework.UI.baWebControls
         {
           foundedRows = dtTemp.Select(ValueParentField + "=-1");
           if (foundedRows.Length > 0)
-            oThreeViewData = new RecursiveTableDataSource(dtTemp, foundedRows[0], ValueField, ValueParentField, TextField);
+            oTreeViewData = new RecursiveTableDataSource(dtTemp, foundedRows[0], ValueField, ValueParentField, TextField);
         }
-        this.DataSource = oThreeViewData;
+        this.DataSource = oTreeViewData;
       }
     }
     /// <summary>
