@@ -525,6 +525,8 @@ namespace Framework.DAL
             { return MilDbType.Int; }
             else if (typ == typeof(float))
             { return MilDbType.Real; }
+            else if (typ == typeof(double))
+            { return MilDbType.Float; }
             else if (typ == typeof(Int16))
             { return MilDbType.SmallInt; }
             else if (typ == typeof(byte))
@@ -625,7 +627,7 @@ namespace Framework.DAL
                 case MilDbType.Decimal:
                     return System.Data.OleDb.OleDbType.Decimal;
                 case MilDbType.Float:
-                    return System.Data.OleDb.OleDbType.Decimal;
+                    return System.Data.OleDb.OleDbType.Double;
                 case MilDbType.Image:
                     return System.Data.OleDb.OleDbType.Variant;
                 case MilDbType.Int:
@@ -639,13 +641,13 @@ namespace Framework.DAL
                 case MilDbType.NVarChar:
                     return System.Data.OleDb.OleDbType.LongVarWChar;
                 case MilDbType.Real:
-                    return System.Data.OleDb.OleDbType.Decimal;
+                    return System.Data.OleDb.OleDbType.Single;
                 case MilDbType.UniqueIdentifier:
                     return System.Data.OleDb.OleDbType.VarWChar;
                 case MilDbType.SmallDateTime:
                     return System.Data.OleDb.OleDbType.Date;
                 case MilDbType.SmallInt:
-                    return System.Data.OleDb.OleDbType.Single;
+                    return System.Data.OleDb.OleDbType.SmallInt;
                 case MilDbType.SmallMoney:
                     return System.Data.OleDb.OleDbType.Currency;
                 case MilDbType.Text:
@@ -770,6 +772,8 @@ namespace Framework.DAL
                                     !System.IO.File.Exists(dbFileToSearch)
                                   )
                             {
+                                if (System.IO.Directory.GetParent(base_dir) == null)
+                                { throw new System.IO.FileNotFoundException("Access database not found in " + System.AppDomain.CurrentDomain.BaseDirectory + " or its parent directories", fileName); }
                                 base_dir = System.IO.Directory.GetParent(base_dir).FullName;
                                 dbFileToSearch = base_dir + "\\" + fileName;
                             }

@@ -135,6 +135,18 @@ namespace Framework.Tests
             Assert.Equal(System.Data.OleDb.OleDbType.Integer, DBTypeConvertor.MilDbType2OleDbType(MilDbType.Int));
             Assert.Equal(MySqlConnector.MySqlDbType.Int32, DBTypeConvertor.MilDbType2MySqlDbType(MilDbType.Int));
             Assert.Equal(MySqlConnector.MySqlDbType.Decimal, DBTypeConvertor.MilDbType2MySqlDbType(MilDbType.Decimal));
+            Assert.Equal(MilDbType.Float, DBTypeConvertor.GetMilDbType(typeof(double)));
+            Assert.Equal(System.Data.OleDb.OleDbType.Double, DBTypeConvertor.MilDbType2OleDbType(MilDbType.Float));
+            Assert.Equal(System.Data.OleDb.OleDbType.SmallInt, DBTypeConvertor.MilDbType2OleDbType(MilDbType.SmallInt));
+        }
+
+        [Fact]
+        public void MissingAccessFileIsReported()
+        {
+            DAL.DAL.Default["DatabaseName"] = "OLEDB";
+            DAL.DAL.Default["ConnectionString"] = "Provider=Microsoft.Jet.OLEDB.4.0;Data Source=NoSuch.mdb";
+            baDALException e = Assert.Throws<baDALException>(() => DBObjectFactory.CreateDBConnection());
+            Assert.IsType<System.IO.FileNotFoundException>(e.InnerException);
         }
 
         [Fact]
