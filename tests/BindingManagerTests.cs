@@ -39,6 +39,20 @@ namespace Framework.Tests
         }
 
         [Fact]
+        public void MovesWithoutRowsLeaveTheManagerAsItIs()
+        {
+            baBindingManager unfetched = new baBindingManager();
+            new Page().Controls.Add(unfetched);
+            Assert.Equal(-1, unfetched.Find(1));
+            Assert.Null(unfetched["Name"]);
+
+            table.Rows.Clear();
+            manager.MoveFirst();
+            manager.MoveLast();
+            Assert.Equal("All", manager["Name"]);
+        }
+
+        [Fact]
         public void ConfirmedChangesReachTheTableAndRaiseTheirEvents()
         {
             string confirmed = "";

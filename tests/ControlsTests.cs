@@ -1,3 +1,4 @@
+using System.Collections;
 using System.Collections.Specialized;
 using System.Data;
 using System.Drawing;
@@ -54,6 +55,11 @@ namespace Framework.Tests
             // a control without behaviour does not follow the state
             TransactionStateCtrl.GetTransactionStateCtrl(box, ComponentUsage.None).SetTransactionStateState(TransactionStateKind.Deleting);
             Assert.True(box.Enabled);
+
+            // a manager taken away no longer drives the box
+            box.BindingManager = null;
+            manager.TransactionState = TransactionStateKind.Browsing;
+            Assert.True(box.Enabled);
         }
 
         [Fact]
@@ -64,16 +70,27 @@ namespace Framework.Tests
             page.Controls.Add(combo);
             combo.TextField = "Name";
             combo.ValueField = "ID";
+            Assert.Equal(TransactionStateKind.Browsing, combo.TransactionState);
+            combo.BindingManager = manager;
             combo.BindingManager = manager;
             combo.Behaviour = ComponentUsage.Navigation;
             combo.DataBind();
             Assert.Equal(4, combo.Items.Count);
+            Assert.Equal(4, combo.ListItems.Add(new baListItem { Text = "Grain", Value = "5" }));
+            Assert.Equal("Grain", combo.Items[4].Text);
 
             Assert.True(Post(combo, combo.UniqueID, "3"));
             Assert.Equal("Vegetables", manager["Name"]);
 
+            // assigned twice, the combo still takes each state once: one empty item while editing
             manager.TransactionState = TransactionStateKind.Editing;
             Assert.False(combo.Enabled);
+            Assert.Equal(6, combo.Items.Count);
+
+            // the state it is given, not the manager's
+            manager.TransactionState = TransactionStateKind.Browsing;
+            combo.TransactionState = TransactionStateKind.Editing;
+            Assert.Equal("-1", combo.SelectedValue);
         }
 
         [Fact]
@@ -83,6 +100,7 @@ namespace Framework.Tests
             grid.ID = "Grid";
             page.Controls.Add(grid);
             grid.ValueField = "ID";
+            Assert.Equal(TransactionStateKind.Browsing, grid.TransactionState);
             grid.BindingManager = manager;
             grid.DataBind();
             Assert.Equal(4, grid.Rows.Count);
@@ -116,6 +134,20 @@ namespace Framework.Tests
             TreeNode root = tree.Nodes[0];
             Assert.Equal("All", root.Text);
             Assert.Equal("Apples", root.ChildNodes[0].ChildNodes[0].Text);
+
+            // the tree's data: a node stays its own row once its children are read, and a leaf has none
+            IHierarchicalEnumerable top = ((IHierarchicalDataSource)tree.DataSource).GetHierarchicalView("").Select();
+            IEnumerator first = top.GetEnumerator();
+            first.MoveNext();
+            IHierarchyData all = top.GetHierarchyData(first.Current);
+            for (int read = 0; read < 2; read++)
+            {
+                string leaves = "";
+                foreach (IHierarchyData child in all.GetChildren())
+                    leaves += child.HasChildren ? "" : child.ToString();
+                Assert.Equal("Vegetables", leaves);
+                Assert.Equal("All", ((DataRow)all.Item)["Name"]);
+            }
 
             // the runtime's postback argument for a click on the node at position 0_1
             ((IPostBackEventHandler)tree).RaisePostBackEvent("sel|0_1");

@@ -224,7 +224,7 @@ namespace Framework.UI.baWebControls
             {
                 try
                 {
-                    ViewState[TableName] = value;
+                    if (TableName != null) ViewState[TableName] = value;
                     OnPositionChanged(new EventArgs());
                 }
                 catch (Exception ex)
@@ -369,6 +369,7 @@ namespace Framework.UI.baWebControls
                 }
 
                 DataTable dt = (DataTable)oDataSource;
+                if (dt.Rows.Count == 0) return;
                 DataRow dr = dt.Rows[dt.Rows.Count - 1];
                 serializeableDataRow = InstanciateADataRow(oDataSource, dr);
             }
@@ -390,6 +391,7 @@ namespace Framework.UI.baWebControls
 
                 DataTable dt = (DataTable)oDataSource;
 
+                if (dt.Rows.Count == 0) return;
                 DataRow dr = dt.Rows[0];
                 serializeableDataRow = InstanciateADataRow(oDataSource, dr);
             }
@@ -1016,7 +1018,7 @@ namespace Framework.UI.baWebControls
             {
                 PositionChangedEventHandler(this, e);
             }
-            PrimaryKeysValue = serializeableDataRow.PrimaryKeysValue;
+            PrimaryKeysValue = serializeableDataRow == null ? null : serializeableDataRow.PrimaryKeysValue;
         } 
         #endregion
 

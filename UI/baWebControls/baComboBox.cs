@@ -62,6 +62,8 @@ namespace Framework.UI.baWebControls
             {
                 try
                 {
+                    if (oBindingManager != null)
+                        oBindingManager.TransactionStateChanged -= new TransactionStateChangeEventHandler(oBindingManager_TransactionStateChanged);
                     oBindingManager = value;
                     if (value == null)
                         this.DataSource = null;
@@ -199,14 +201,14 @@ namespace Framework.UI.baWebControls
 
         public TransactionStateKind TransactionState
         {
-            get { return (TransactionStateKind)ViewState["oTransactionState"]; }
+            get { return ViewState["oTransactionState"] == null ? TransactionStateKind.Browsing : (TransactionStateKind)ViewState["oTransactionState"]; }
             set
             {
                 try
                 {
                     if (BindingManager != null)
                     {
-                        switch (BindingManager.TransactionState)
+                        switch (value)
                         {
                             case TransactionStateKind.Editing:
                                 Items.Add(new ListItem("", "-1"));

@@ -68,6 +68,8 @@ namespace Framework.UI.baWebControls
                 {
                     if (!this.DesignMode)
                     {
+                        if (oBindingManager != null)
+                            oBindingManager.TransactionStateChanged -= new TransactionStateChangeEventHandler(oBindingManager_TransactionStateChanged);
                         oBindingManager = value;
                         if (value == null)
                             this.DataSource = null;
@@ -209,7 +211,7 @@ namespace Framework.UI.baWebControls
 
         public TransactionStateKind TransactionState
         {
-            get { return (TransactionStateKind)ViewState["oTransactionState"]; }
+            get { return ViewState["oTransactionState"] == null ? TransactionStateKind.Browsing : (TransactionStateKind)ViewState["oTransactionState"]; }
             set
             {
                 try
@@ -217,7 +219,7 @@ namespace Framework.UI.baWebControls
 
                     if (BindingManager != null)
                     {
-                        switch (BindingManager.TransactionState)
+                        switch (value)
                         {
                             case TransactionStateKind.Editing:
                                 break; 

@@ -43,6 +43,8 @@ namespace Framework.UI.baWebControls
             {
                 try
                 {
+                    if (oBindingManager != null)
+                        oBindingManager.TransactionStateChanged -= new TransactionStateChangeEventHandler(oBindingManager_TransactionStateChanged);
                     oBindingManager = value;
                     if (oBindingManager != null)
                         oBindingManager.TransactionStateChanged +=

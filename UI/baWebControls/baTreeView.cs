@@ -172,7 +172,7 @@ namespace Framework.UI.baWebControls
       get
       {
         System.Data.DataRow[] drCh = dr.Table.Select(valueParentField + "=" + dr[valueField]);
-        if (drCh == null)
+        if (drCh.Length == 0)
           return false;
         else
           return true;
@@ -200,7 +200,6 @@ namespace Framework.UI.baWebControls
       System.Data.DataRow[] drCh = dr.Table.Select(this.valueParentField + "=" + CurrentRow[this.valueField]);
       foreach(System.Data.DataRow childRow in drCh){
         en.Add(new RecursiveDataHierarchyData(childRow, textField, valueField, valueParentField));
-        CurrentRow = childRow;
       }
       return en;
     }
@@ -415,6 +414,8 @@ namespace Framework.UI.baWebControls
     {
       get
       {
+        if (ViewState["oTransactionState"] == null)
+          return(TransactionStateKind.Browsing);
         return((TransactionStateKind) ViewState["oTransactionState"]);
       }
       set
@@ -425,7 +426,7 @@ namespace Framework.UI.baWebControls
           {
             string EmptyNodeValue;
             TreeNode n;
-            switch (this.BindingManager.TransactionState)
+            switch (value)
             {
               case TransactionStateKind.Adding:
                 if ((this.BindingManager.Original != null) && (this.BindingManager.Original[this.ValueField]!=null))
@@ -483,6 +484,11 @@ namespace Framework.UI.baWebControls
       {
         try
         {
+          if (oBindingManager != null)
+          {
+            oBindingManager.Binded -= new EventHandler(baTreeView_Binded);
+            oBindingManager.TransactionStateChanged -= new TransactionStateChangeEventHandler(oBindingManager_TransactionStateChanged);
+          }
           oBindingManager = value;
           if (value != null)
           {

@@ -27,7 +27,7 @@ namespace Framework.UI.baWebControls
                     new ListItem(
                         ((baListItem)value).Text,
                         ((baListItem)value).Value));
-                return Items.Count;
+                return Items.Count - 1;
             }
             catch (Exception e)
             {
